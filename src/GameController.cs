@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
-public enum GAMEMODES { SINGLE, DOUBLE, MULTIINTERNET, MULTILAN, MULTIMANUAL }
+public enum GAMEMODES { SINGLE, DOUBLE, MULTIINTERNET, MULTILAN, MULTIMANUAL, SINGLEPLAYER = SINGLE, SINGLENORMAL = SINGLE, NORMAL = SINGLE, PASSNPLAY = DOUBLE }
 
 public class GameController : MonoBehaviour
 {
@@ -93,9 +93,9 @@ public class GameController : MonoBehaviour
         }
         else if (instance != this)
         {
-            // Execution continues after Destroy, so this duplicate still reloads stats and
-            // replaces uiControl and audioMan before it is removed.
+            // Returning here keeps the duplicate from reloading the saved stats over the live ones.
             Destroy(gameObject);
+            return;
         }
 
         // Keeps the screen on during turns with no touch input.

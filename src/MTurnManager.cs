@@ -167,7 +167,7 @@ public class MTurnManager : NetworkBehaviour
             {
                 if (penRigidBodies[i] != null)
                 {
-                    if (penRigidBodies[i].velocity.magnitude > penStopVelocity || penRigidBodies[i].angularVelocity > penStopAngVel)
+                    if (penRigidBodies[i].velocity.magnitude > penStopVelocity || Mathf.Abs(penRigidBodies[i].angularVelocity) > penStopAngVel)
                     {
                         if (!penScripts[i].isDead)
                         {

@@ -31,7 +31,7 @@ public class Pen : MonoBehaviour
     public virtual void Start()
     {
         //Finding Objects
-        inputMan = GameObject.Find("InputManager").GetComponent<InputManager>();
+        inputMan = GameObject.Find("InputManager")?.GetComponent<InputManager>();
         //Getting Components
         pencilRigidBody = GetComponent<Rigidbody2D>();
         pencilCollider = GetComponent<BoxCollider2D>();
