@@ -38,7 +38,8 @@ public static class Program
             catch (Exception e)
             {
                 e = e is TargetInvocationException && e.InnerException != null ? e.InnerException : e;
-                Console.WriteLine("error: " + e.GetType().Name + ": " + e.Message);
+                string at = (e.StackTrace ?? "").Split('\n')[0].Trim();
+                Console.WriteLine("error: " + e.GetType().Name + ": " + e.Message + " " + at);
             }
         }
         if (!EngineHost.QuitRequested)
@@ -48,7 +49,7 @@ public static class Program
         Console.WriteLine("(the app has quit)");
     }
 
-    static void Act(string[] a)
+    public static void Act(string[] a)
     {
         switch (a[0])
         {
@@ -157,7 +158,8 @@ public static class Program
                 ShowPanel(root.transform, "  ");
             }
         }
-        string line = "stats COINS " + StatsManager.COINS + " TROPHY " + StatsManager.TROPHY + " XP " + StatsManager.XP + " LEVEL " + StatsManager.LEVEL;
+        string line = "stats COINS " + StatsManager.COINS + " TROPHY " + StatsManager.TROPHY + " XP " + StatsManager.XP + " LEVEL " + StatsManager.LEVEL
+            + ", sound " + (AudioListener.volume > 0 ? "on" : "off");
         UIController ui = UnityEngine.Object.FindObjectOfType<UIController>();
         if (ui != null)
         {
@@ -178,7 +180,7 @@ public static class Program
                 Transform selected = Child(t, "Selected");
                 Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "pen {0} number {1} at ({2:0.00}, {3:0.00}) angle {4:0} {5}{6}",
                     go.name, go.GetComponentInChildren<TextMesh>(true).text, t.position.x, t.position.y, t.eulerAngles.z,
-                    inPlay ? "in play" : "out", selected != null && selected.gameObject.activeSelf && inPlay ? ", marked to play" : ""));
+                    inPlay ? "in play" : "out", (selected != null && selected.gameObject.activeSelf && inPlay ? ", marked to play" : "") + (FBPicture(go) ? ", Facebook picture" : "")));
             }
             else if (go.activeInHierarchy && go.GetComponent<Obstacle>() != null)
             {
@@ -188,8 +190,9 @@ public static class Program
     }
 
     /// <summary>
-    /// A panel (an object with no Text, Button or Image of its own) prints a line with its texts
-    /// and buttons; panels inside it follow, indented. Inactive objects are not on screen.
+    /// A panel (an object with no Text or Button of its own, and no Image unless it holds buttons)
+    /// prints a line with its texts and buttons; panels inside it follow, indented. Inactive
+    /// objects are not on screen.
     /// </summary>
     static void ShowPanel(Transform panel, string indent)
     {
@@ -201,7 +204,7 @@ public static class Program
             {
                 continue;
             }
-            if (t.GetComponent<Text>() == null && t.GetComponent<Button>() == null && t.GetComponent<Image>() == null)
+            if (t.GetComponent<Text>() == null && t.GetComponent<Button>() == null && (t.GetComponent<Image>() == null || t.GetComponentInChildren<Button>() != null))
             {
                 panels.Add(t);
                 continue;
@@ -217,11 +220,23 @@ public static class Program
                 line += " " + t.name + "=" + texts;
             }
         }
+        StretchUIContent strip = panel.GetComponent<StretchUIContent>();
+        if (strip != null)
+        {
+            int pen = GameController.instance.uiControl.isPlayer1 ? GameController.instance.selectedPlayerPen : GameController.instance.selectedPlayerPen2;
+            line += string.Format(CultureInfo.InvariantCulture, " selected Pen{0} power {1:0.00} spin {2:0.00}", pen, strip.pwrFills[pen].fillAmount, strip.spinFills[pen].fillAmount);
+        }
         Console.WriteLine(line);
         foreach (Transform t in panels)
         {
             ShowPanel(t, indent + "  ");
         }
+    }
+
+    static bool FBPicture(GameObject pen)
+    {
+        Texture2D picture = FBManager.instance == null ? null : FBManager.instance.userImage;
+        return picture != null && pen.GetComponentsInChildren<SpriteRenderer>(true).Any(r => r.sprite != null && r.sprite.texture == picture);
     }
 
     static Transform Child(Transform parent, string name)

@@ -223,7 +223,7 @@ public static class SceneKit
         GameObject game = ui.inGamePanel = Obj("InGamePanel", root, null, false);
         ui.pauseBtnGO = Btn("Pause", game).gameObject;
         ui.inGameSoundBtn = Btn("SoundOnOff", game);
-        ui.timerImage = Img("TimerImage", Obj("TurnTimer", game));
+        ui.timerImage = Img("TimerImage", Obj("TurnTimer", game, null, false));
         Txt("TimerText", ui.timerImage.gameObject, "20");
         GameObject pause = ui.pausePanel = Obj("PausePanel", game, null, false);
         Btn("Resume", pause);
@@ -349,10 +349,10 @@ public static class SceneKit
         tm.floorRenderer = Obj("Floor").AddComponent<MeshRenderer>();
         tm.floorMats = new Material[] { Mat("floor0"), Mat("floor1"), Mat("floor2") };
 
-        Obj("spawn1", table, 0, 2.5f, 90).tag = "Spawn";
-        Obj("spawn2", table, 0, -2.5f, 90).tag = "Spawn";
-        Obj("spawn3", table, -1.5f, 0).tag = "Spawn";
-        Obj("spawn4", table, 1.5f, 0).tag = "Spawn";
+        Obj("spawn1", table, 0, 2.5f, 85).tag = "Spawn";
+        Obj("spawn2", table, 0, -2.5f, 95).tag = "Spawn";
+        Obj("spawn3", table, -1.5f, 0, 5).tag = "Spawn";
+        Obj("spawn4", table, 1.5f, 0, -5).tag = "Spawn";
 
         GameObject level = Obj("LevelObjects");
         GameObject spots = Obj("ObstacleSpots", level);

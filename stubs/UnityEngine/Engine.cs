@@ -230,10 +230,7 @@ namespace UnityEngine
         }
 
         internal static void CancelInvoke(MonoBehaviour owner, string method) =>
-            timers.RemoveAll(t => t.owner == (object)owner && (method == null || t.method == method));
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method) =>
-            timers.Any(t => t.owner == (object)owner && t.method == method);
+            timers.RemoveAll(t => t.owner == (object)owner && t.method == method);
 
         static void RunTimers()
         {
@@ -472,12 +469,10 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            foreach (GameObject go in all.ToArray())
-            {
-                go.destroyed = true;
-                foreach (Component c in go.components) c.destroyed = true;
-            }
+            foreach (GameObject go in all.Where(g => g.transform.parent == null).ToArray()) DestroyNow(go);
             Social.Active = null;
+            Networking.NetworkServer.active = false;
+            Networking.NetworkServer.connections.Clear();
             all.Clear();
             destroyQueue.Clear();
             coroutines.Clear();

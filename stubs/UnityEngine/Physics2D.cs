@@ -7,8 +7,6 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode2D { Force, Impulse }
-
     public struct LayerMask
     {
         public int value;
@@ -19,7 +17,6 @@ namespace UnityEngine
     public class PhysicsMaterial2D : Object
     {
         public float bounciness = 0.5f;
-        public float friction = 0.4f;
         public PhysicsMaterial2D() { }
         public PhysicsMaterial2D(string name) { this.name = name; }
     }
@@ -47,25 +44,15 @@ namespace UnityEngine
             }
         }
 
-        public void AddForce(Vector2 f, ForceMode2D mode = ForceMode2D.Force)
-        {
-            if (mode == ForceMode2D.Force) force += f;
-            else velocity += f / mass;
-        }
-
-        public void AddForceAtPosition(Vector2 f, Vector2 position, ForceMode2D mode = ForceMode2D.Force)
+        /// <summary>A force over the next step; off the centre it also turns the body.</summary>
+        public void AddForceAtPosition(Vector2 f, Vector2 position)
         {
             Vector2 r = position - (Vector2)transform.position;
-            float t = r.x * f.y - r.y * f.x;
-            AddForce(f, mode);
-            AddTorque(t, mode);
+            force += f;
+            torque += r.x * f.y - r.y * f.x;
         }
 
-        public void AddTorque(float t, ForceMode2D mode = ForceMode2D.Force)
-        {
-            if (mode == ForceMode2D.Force) torque += t;
-            else angularVelocity += t / Inertia * Mathf.Rad2Deg;
-        }
+        public void AddTorque(float t) => torque += t;
 
         internal void Integrate(float dt)
         {
@@ -144,7 +131,6 @@ namespace UnityEngine
         public Collider2D collider { get; internal set; }
         public Rigidbody2D rigidbody => collider.attachedRigidbody;
         public ContactPoint2D[] contacts { get; internal set; }
-        public Vector2 relativeVelocity { get; internal set; }
     }
 
     public struct RaycastHit2D
@@ -214,12 +200,13 @@ namespace UnityEngine
             return true;
         }
 
+        /// <summary>The mean of the corners of each box that lie in the other, so a face-to-face touch meets mid-face.</summary>
         static Vector2 ContactPoint(Collider2D a, Collider2D b)
         {
             Vector2[] pa = a.Corners(), pb = b.Corners();
-            foreach (Vector2 p in pa) if (Inside(p, pb)) return p;
-            foreach (Vector2 p in pb) if (Inside(p, pa)) return p;
-            return ((Vector2)a.transform.position + (Vector2)b.transform.position) * 0.5f;
+            List<Vector2> inside = pa.Where(p => Inside(p, pb)).Concat(pb.Where(p => Inside(p, pa))).ToList();
+            if (inside.Count == 0) return ((Vector2)a.transform.position + (Vector2)b.transform.position) * 0.5f;
+            return inside.Aggregate(Vector2.zero, (sum, p) => sum + p) / inside.Count;
         }
 
         internal static void Simulate(float dt)
@@ -240,10 +227,9 @@ namespace UnityEngine
                     if (!a.isTrigger && !b.isTrigger)
                     {
                         Vector2 point = ContactPoint(a, b);
-                        Vector2 rel = (rb == null ? Vector2.zero : rb.velocity) - (ra == null ? Vector2.zero : ra.velocity);
                         Push(ra, rb, n, depth, point, a.sharedMaterial ?? b.sharedMaterial);
-                        ca = new Collision2D { collider = b, contacts = new[] { new ContactPoint2D { point = point, normal = -n } }, relativeVelocity = rel };
-                        cb = new Collision2D { collider = a, contacts = new[] { new ContactPoint2D { point = point, normal = n } }, relativeVelocity = -rel };
+                        ca = new Collision2D { collider = b, contacts = new[] { new ContactPoint2D { point = point, normal = -n } } };
+                        cb = new Collision2D { collider = a, contacts = new[] { new ContactPoint2D { point = point, normal = n } } };
                     }
                     if (!touching.Contains((a, b))) began.Add((a, b, ca, cb));
                 }

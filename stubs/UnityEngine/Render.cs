@@ -34,7 +34,6 @@ namespace UnityEngine
 
         public void Apply() { }
         public Color32[] GetPixels32() => (Color32[])pixels.Clone();
-        public void SetPixels32(Color32[] colors) => pixels = (Color32[])colors.Clone();
     }
 
     public class Shader : Object
@@ -91,7 +90,6 @@ namespace UnityEngine
         }
 
         public void SetPosition(int index, Vector3 position) => points[index] = position;
-        public Vector3 GetPosition(int index) => points[index];
     }
 
     public class TextMesh : Component
@@ -102,8 +100,7 @@ namespace UnityEngine
 
     public class Animator : Behaviour
     {
-        public int playedState = -1;
-        public void Play(int stateNameHash) => playedState = stateNameHash;
+        public void Play(int stateNameHash) { }
     }
 
     public static class Gizmos
@@ -114,10 +111,8 @@ namespace UnityEngine
 
     public class AudioClip : Object
     {
-        public float length { get; private set; }
-
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, length = (float)lengthSamples / frequency };
+            new AudioClip { name = name };
     }
 
     public static class AudioListener
@@ -130,11 +125,6 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public float volume = 1f;
-        public bool playOnAwake;
-        int playId;
-
-        public bool isPlaying { get; private set; }
 
         static void Report(AudioClip clip, bool loop)
         {
@@ -142,28 +132,9 @@ namespace UnityEngine
             Debug.Log("audio: " + what + (loop ? " (loop)" : "") + (AudioListener.volume <= 0f ? " muted" : " plays"));
         }
 
-        public void Play()
-        {
-            int id = ++playId;
-            isPlaying = true;
-            Report(clip, loop);
-            if (!loop) Engine.After(clip == null ? 0f : clip.length, false, () => { if (playId == id) isPlaying = false; });
-        }
-
-        public void PlayDelayed(float delay)
-        {
-            int id = ++playId;
-            Engine.After(delay, false, () => { if (playId == id && !destroyed) Play(); });
-        }
-
+        public void Play() => Report(clip, loop);
         public void PlayOneShot(AudioClip oneShot) => Report(oneShot, false);
-        public void PlayOneShot(AudioClip oneShot, float volumeScale) => Report(oneShot, false);
-
-        public void Stop()
-        {
-            playId++;
-            isPlaying = false;
-        }
+        public void Stop() { }
     }
 }
 
@@ -175,7 +146,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveAllListeners() => listeners.Clear();
 
         public void Invoke()
         {

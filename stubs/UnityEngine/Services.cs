@@ -33,18 +33,14 @@ namespace UnityEngine
         }
 
         public static void Log(object message) => Write(message?.ToString() ?? "Null");
-        public static void LogWarning(object message) => Write("Warning: " + message);
         public static void LogError(object message) => Write("Error: " + message);
         public static void LogException(Exception e) => Write(e.GetType().Name + ": " + e.Message + " " + e.StackTrace?.Split('\n').FirstOrDefault()?.Trim());
     }
-
-    public enum RuntimePlatform { Android }
 
     public static class Application
     {
         /// <summary>The stand-in plays an Android phone.</summary>
         public static bool isMobilePlatform => true;
-        public static RuntimePlatform platform => RuntimePlatform.Android;
 
         public static string persistentDataPath =>
             Environment.GetEnvironmentVariable("PERSISTENT_DATA_PATH") is string p && p.Length > 0 ? p : Directory.GetCurrentDirectory();
@@ -60,14 +56,13 @@ namespace UnityEngine
     public static class SleepTimeout
     {
         public const int NeverSleep = -1;
-        public const int SystemSetting = -2;
     }
 
     public static class Screen
     {
         public static int width => 1080;
         public static int height => 1920;
-        public static int sleepTimeout = SleepTimeout.SystemSetting;
+        public static int sleepTimeout;
     }
 
     /// <summary>Kept in a text file (PLAYERPREFS_FILE, default PlayerPrefs.txt in the working folder).</summary>
@@ -104,8 +99,6 @@ namespace UnityEngine
         public static string GetString(string key) => GetString(key, "");
         public static string GetString(string key, string defaultValue) => Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
         public static void SetString(string key, string value) => Values[key] = value;
-        public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) => Values.Remove(key);
 
         public static void Save()
         {
@@ -114,12 +107,12 @@ namespace UnityEngine
         }
     }
 
-    public enum KeyCode { None, Escape, Space, Return }
+    public enum KeyCode { None, Escape }
 
     public static class Input
     {
         internal static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
-        static bool pressed, pressedBefore;
+        static bool pressed;
         static Vector2 pointer;
 
         internal static void SetPointer(bool down, Vector2 screen)
@@ -131,21 +124,17 @@ namespace UnityEngine
         internal static void EndFrame()
         {
             keysUp.Clear();
-            pressedBefore = pressed;
         }
 
         internal static void Reset()
         {
             keysUp.Clear();
-            pressed = pressedBefore = false;
+            pressed = false;
         }
 
         public static bool GetKeyUp(KeyCode key) => keysUp.Contains(key);
         public static bool GetMouseButton(int button) => button == 0 && pressed;
-        public static bool GetMouseButtonDown(int button) => button == 0 && pressed && !pressedBefore;
-        public static bool GetMouseButtonUp(int button) => button == 0 && !pressed && pressedBefore;
         public static Vector3 mousePosition => new Vector3(pointer.x, pointer.y, 0);
-        public static int touchCount => 0;
     }
 
     /// <summary>An orthographic camera mapping the 1080x1920 screen onto the world, both ways.</summary>
@@ -156,9 +145,6 @@ namespace UnityEngine
 
         public static Camera main =>
             Object.FindObjectsOfType<Camera>().FirstOrDefault(c => c.enabled && c.CompareTag("MainCamera"));
-
-        public int pixelWidth => Screen.width;
-        public int pixelHeight => Screen.height;
 
         float UnitsPerPixel => 2f * orthographicSize / Screen.height;
 
@@ -178,7 +164,7 @@ namespace UnityEngine
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {

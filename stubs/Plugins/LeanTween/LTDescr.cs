@@ -105,10 +105,10 @@ public class LTDescr
         return this;
     }
 
-    // The other curves run linear.
+    // Out-circ races out and settles; the other curves run linear.
+    public LTDescr setEaseOutCirc() { ease = t => (float)Math.Sqrt(1 - (t - 1) * (t - 1)); return this; }
     public LTDescr setEaseOutBounce() { return this; }
     public LTDescr setEaseInOutBounce() { return this; }
-    public LTDescr setEaseOutCirc() { return this; }
     public LTDescr setEaseInCubic() { return this; }
     public LTDescr setEaseOutCubic() { return this; }
     public LTDescr setEaseInOutQuart() { return this; }
