@@ -72,9 +72,7 @@ public static class LobbyScenes
     {
         SceneKit.BuildCommon();
         SceneKit.BuildTable();
-        LineRenderer line = SceneKit.Obj("Line").AddComponent<LineRenderer>();
-        SceneKit.Obj("MInputManager").AddComponent<MInputManager>().Prefab = line;
-        SceneKit.Prefab(line.gameObject);
+        SceneKit.Obj("MInputManager").AddComponent<MInputManager>().Prefab = SceneKit.LinePrefab();
         SceneKit.Obj("MTurnManager").AddComponent<MTurnManager>();
     }
 }

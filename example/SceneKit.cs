@@ -131,6 +131,12 @@ public static class SceneKit
         return go;
     }
 
+    /// <summary>The line an input manager draws while a finger drags.</summary>
+    public static LineRenderer LinePrefab()
+    {
+        return Prefab(Obj("Line")).AddComponent<LineRenderer>();
+    }
+
     /// <summary>
     /// Every panel, text, image, button and sprite UIController touches in any scene. Panels
     /// that the game opens start hidden; UIController.Start picks the menu or in-game set.

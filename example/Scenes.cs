@@ -78,9 +78,7 @@ public static class Scenes
     {
         SceneKit.BuildCommon();
         SceneKit.BuildTable();
-        LineRenderer line = SceneKit.Obj("Line").AddComponent<LineRenderer>();
-        SceneKit.Obj("InputManager").AddComponent<InputManager>().Prefab = line;
-        SceneKit.Prefab(line.gameObject);
+        SceneKit.Obj("InputManager").AddComponent<InputManager>().Prefab = SceneKit.LinePrefab();
         SceneKit.Obj("TurnManager").AddComponent<TurnManager>();
     }
 }
