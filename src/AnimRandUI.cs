@@ -18,6 +18,11 @@ public class AnimRandUI : MonoBehaviour {
             StartCoroutine(ActivateGO(i, Random.Range(startTimeRange.x, startTimeRange.y)));
         }
     }
+
+    private void OnDisable()
+    {
+        StopAllCoroutines();
+    }
     IEnumerator ActivateGO(int i, float waitTime) {
         yield return new WaitForSeconds(waitTime);
         animatedObjects[i].gameObject.SetActive(true);
@@ -26,8 +31,8 @@ public class AnimRandUI : MonoBehaviour {
     }
     IEnumerator LoopAnim(int i)
     {
-        // Disabling the component does not stop these coroutines. The loop ends at the first check
-        // after the wait. Re-enabling runs OnEnable again and starts fresh coroutines.
+        // Disabling the component stops these coroutines; re-enabling runs OnEnable again and starts
+        // fresh ones.
         while (enabled)
         {
             yield return new WaitForSeconds(Random.Range(2f,5f));

@@ -144,6 +144,7 @@ public class GPGManager : MonoBehaviour
                     else
                     {
                         LOGININFO = 1;
+                        GAMERID = PREVID;
                     }
 
                     // Runs for 0, 1 and 2 but never on failure, so offline gains stay in
@@ -276,9 +277,9 @@ public class GPGManager : MonoBehaviour
             Debug.Log(data.Valid);
             Debug.Log(data.Id);
             Debug.Log(data.PlayerScore);
-            // These logs dereference PlayerScore before the Valid check.
-            Debug.Log(data.PlayerScore.userID);
-            Debug.Log(data.PlayerScore.formattedValue);
+            // Invalid data (a failed load, or no entry yet) carries no PlayerScore.
+            Debug.Log(data.PlayerScore?.userID);
+            Debug.Log(data.PlayerScore?.formattedValue);
             if(data.Valid)
             {
                 // The leaderboard value is a long; the cast to int truncates scores above
@@ -300,8 +301,8 @@ public class GPGManager : MonoBehaviour
             Debug.Log(data.Valid);
             Debug.Log(data.Id);
             Debug.Log(data.PlayerScore);
-            Debug.Log(data.PlayerScore.userID);
-            Debug.Log(data.PlayerScore.formattedValue);
+            Debug.Log(data.PlayerScore?.userID);
+            Debug.Log(data.PlayerScore?.formattedValue);
             if(data.Valid)
             {
                 maxTrophy = (int)data.PlayerScore.value;

@@ -147,6 +147,10 @@ public class GameController : MonoBehaviour
                 }
             }
         }
+        // The two fetches are not ordered, so the fetched XP is counted and reported here too.
+        StatsManager.CALCULATELEVEL();
+        uiControl.UpdateStatsUI();
+        GPGManager.instance.ReportScore(StatsManager.XP, GPGManager.instance.XPLeaderboardID, 0);
     }
 
     /// <summary>
@@ -172,8 +176,7 @@ public class GameController : MonoBehaviour
                 }
             }
         }
-        // Only the trophy callback refreshes level and UI and reports scores, so the XP fetch must
-        // finish first for its value to be included. The two fetches are not ordered.
+        // Level, UI and both reports follow each fetch, whichever finishes first.
         StatsManager.CALCULATELEVEL();
         uiControl.UpdateStatsUI();
         // curScore 0 means a failed report adds nothing offline, and success clears the offline
@@ -753,6 +756,7 @@ public class GameController : MonoBehaviour
                 ConnectedToInternet = true;
             }
         }
+        www.Dispose();
         // Reports the cached flag, updated just above from whether the request produced an error.
         callback(ConnectedToInternet);
     }

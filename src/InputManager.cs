@@ -107,27 +107,25 @@ public class InputManager : MonoBehaviour
 
     private void OnFingerUp(LeanFinger finger)
     {
-        if (CheckIfCurrentPlayer() != -1 && LeanTouch.Fingers.Count <= 1 && !disableInput)
+        // Get the link the matches this finger
+        var link = links.Find(l => l.Finger == finger);
+
+        if (link != null)
         {
-            // Get the link the matches this finger
-            var link = links.Find(l => l.Finger == finger);
-
-            if (link != null)
+            // The release point is passed first and the start point second, followed by how
+            // long the finger was down. Input is locked only when the pen accepts the shot.
+            // Otherwise the player can drag again.
+            if (CheckIfCurrentPlayer() != -1 && LeanTouch.Fingers.Count <= 1 && !disableInput &&
+                playerPencilScripts[CheckIfCurrentPlayer()].ApplyForceToPen(new Vector2(finger.GetLastWorldPosition(Distance, null).x, finger.GetLastWorldPosition(Distance, null).y),
+                new Vector2(finger.GetStartWorldPosition(Distance, null).x, finger.GetStartWorldPosition(Distance, null).y), link.Line,  finger.SnapshotDuration))
             {
-                // The release point is passed first and the start point second, followed by how
-                // long the finger was down. Input is locked only when the pen accepts the shot.
-                // Otherwise the player can drag again.
-                if (playerPencilScripts[CheckIfCurrentPlayer()].ApplyForceToPen(new Vector2(finger.GetLastWorldPosition(Distance, null).x, finger.GetLastWorldPosition(Distance, null).y),
-                    new Vector2(finger.GetStartWorldPosition(Distance, null).x, finger.GetStartWorldPosition(Distance, null).y), link.Line,  finger.SnapshotDuration))
-                {
-                    disableInput = true;
-                }
-
-                // Remove link and prevent the line from sticking around
-                links.Remove(link);
-                // The line is destroyed whether or not the shot was taken.
-                Destroy(link.Line.gameObject);
+                disableInput = true;
             }
+
+            // Remove link and prevent the line from sticking around
+            links.Remove(link);
+            // The line is destroyed whether or not the shot was taken.
+            Destroy(link.Line.gameObject);
         }
     }
 }

@@ -121,26 +121,24 @@ public class MInputManager : MonoBehaviour
 
     void OnFingerUp(LeanFinger finger)
     {
-        if (CheckIfCurrentPlayer() != -1 && LeanTouch.Fingers.Count <= 1 && !disableInput)
+        var link = links.Find(l => l.Finger == finger);
+
+        if (link != null)
         {
-            var link = links.Find(l => l.Finger == finger);
-
-            if (link != null)
+            // A successful shot locks input until MTurnManager.ChangeTurn clears disableInput.
+            // The line is destroyed either way.
+            if (CheckIfCurrentPlayer() != -1 && LeanTouch.Fingers.Count <= 1 && !disableInput &&
+                playerPencilScripts[CheckIfCurrentPlayer()].ApplyForceToPen(new Vector2(finger.GetLastWorldPosition(Distance).x, finger.GetLastWorldPosition(Distance).y),
+                new Vector2(finger.GetStartWorldPosition(Distance).x, finger.GetStartWorldPosition(Distance).y), link.Line,
+                finger.SnapshotDuration))
             {
-                // A successful shot locks input until MTurnManager.ChangeTurn clears disableInput.
-                // The line is destroyed either way.
-                if (playerPencilScripts[CheckIfCurrentPlayer()].ApplyForceToPen(new Vector2(finger.GetLastWorldPosition(Distance).x, finger.GetLastWorldPosition(Distance).y),
-                    new Vector2(finger.GetStartWorldPosition(Distance).x, finger.GetStartWorldPosition(Distance).y), link.Line,
-                    finger.SnapshotDuration))
-                {
-                    disableInput = true;
-                }
-
-                links.Remove(link);
-
-                Destroy(link.Line.gameObject);
-
+                disableInput = true;
             }
+
+            links.Remove(link);
+
+            Destroy(link.Line.gameObject);
+
         }
     }
 }

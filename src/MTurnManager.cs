@@ -31,8 +31,8 @@ public class MTurnManager : NetworkBehaviour
 
     int rangePromptObs = 2;
     public bool promptObs = true;
-    Color myPlayerCol = new Color(255f, 255f, 255f, 180f);
-    Color enemyPlayerCol = new Color(0f, 0f, 255f, 180f);
+    Color myPlayerCol = new Color(1f, 1f, 1f, 180f / 255f);
+    Color enemyPlayerCol = new Color(0f, 0f, 1f, 180f / 255f);
 
 
     /// <summary>

@@ -21,6 +21,8 @@ public class Obstacle : MonoBehaviour
     public SpriteRenderer sprRenderer;
     bool isSpinner;
     Rigidbody2D rBody;
+    // The last punch tween of this obstacle, cancelled when the next one starts.
+    int curTweenID = -1;
     [HideInInspector]
     public bool isUnregistering;
     public void Awake()
@@ -188,9 +190,6 @@ public class Obstacle : MonoBehaviour
     }    
     public void PlayEffectOnEnter(bool enable)
     {
-        // The id is always 0 here, so the check looks at tween 0, not at this obstacle's last
-        // punch tween.
-        int curTweenID = 0;
         if (LeanTween.isTweening(curTweenID))
         {
             LeanTween.cancel(curTweenID);

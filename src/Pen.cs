@@ -250,7 +250,7 @@ public class Pen : MonoBehaviour
                 }
                 else if (transform.CompareTag("EnemyPen"))
                 {
-                       Instantiate(GameController.instance.hitParticleE, new Vector3(coll.contacts[0].point.x, coll.contacts[0].point.y, -2f), GameController.instance.hitParticleP.transform.rotation);
+                       Instantiate(GameController.instance.hitParticleE, new Vector3(coll.contacts[0].point.x, coll.contacts[0].point.y, -2f), GameController.instance.hitParticleE.transform.rotation);
                 }
             }
 

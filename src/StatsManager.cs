@@ -133,7 +133,6 @@ public static class StatsManager
     public static void SaveUnlockedPens(int count)
     {
         // Each pen has its own key holding its number, so pen 0 reads back the same as locked.
-        // GetUnlockedPens reads the key with no suffix, which none of these calls write.
         PlayerPrefs.SetInt("UnlockedPen" + count, count);
     }
     public static void DelUnlockedPens(int count)
@@ -141,9 +140,9 @@ public static class StatsManager
         PlayerPrefs.SetInt("UnlockedPen" + count, 0);
     }
 
-    public static int GetUnlockedPens()
+    public static int GetUnlockedPens(int count)
     {
-        int i = PlayerPrefs.GetInt("UnlockedPen", 0);
+        int i = PlayerPrefs.GetInt("UnlockedPen" + count, 0);
         return i;
     }
     #endregion

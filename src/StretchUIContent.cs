@@ -86,7 +86,7 @@ public class StretchUIContent : MonoBehaviour
             GameController.instance.selectedPlayerPen = 0;
             UpdateSinglePlayerPlayClick();
             GameController.instance.uiControl.SelectPen(GameController.instance.selectedPlayerPen);
-            LeanTween.value(parentRectT.anchoredPosition.x, initialPosition, 0.5f).setOnUpdate(SwipeLeftAnimation).setEaseOutSine();
+            id1 = LeanTween.value(parentRectT.anchoredPosition.x, initialPosition, 0.5f).setOnUpdate(SwipeLeftAnimation).setEaseOutSine().id;
             for (int i = 0; i < contentCount; i++)
             {
                 if (i != GameController.instance.selectedPlayerPen)
@@ -106,7 +106,7 @@ public class StretchUIContent : MonoBehaviour
         {
             GameController.instance.selectedPlayerPen2 = 0;
             GameController.instance.uiControl.SelectPen(GameController.instance.selectedPlayerPen2);
-            LeanTween.value(parentRectT.anchoredPosition.x, initialPosition, 0.5f).setOnUpdate(SwipeLeftAnimation).setEaseOutSine();
+            id2 = LeanTween.value(parentRectT.anchoredPosition.x, initialPosition, 0.5f).setOnUpdate(SwipeLeftAnimation).setEaseOutSine().id;
             for (int i = 0; i < contentCount; i++)
             {
                 if (i != GameController.instance.selectedPlayerPen2)
@@ -271,9 +271,9 @@ public class StretchUIContent : MonoBehaviour
 
     IEnumerator FillPower(Image img, float curVal, float totalVal)
     {
-        float totVal = totalVal;
         // Fill rises by frame time from zero until it reaches the target; fillAmount stops at 1,
-        // so a target above 1 keeps the loop running forever.
+        // so the target is held to 1.
+        float totVal = Mathf.Min(totalVal, 1);
         while (curVal < totVal)
         {
             img.fillAmount += UnityEngine.Time.deltaTime;
@@ -284,7 +284,7 @@ public class StretchUIContent : MonoBehaviour
 
     IEnumerator FillSpin(Image img, float curVal, float totalVal)
     {
-        float totVal = totalVal;
+        float totVal = Mathf.Min(totalVal, 1);
         while (curVal < totVal)
         {
             img.fillAmount += UnityEngine.Time.deltaTime;

@@ -328,6 +328,7 @@ public class UIController : MonoBehaviour
         GameController.instance.audioMan.ButtonClickSound();
         GameController.instance.playerVplayerSelCount = 0;
         GameController.GAMEMODE = GAMEMODES.PASSNPLAY;
+        isPlayer1 = true;
         playerVsPlayerSelTitleText.text = "PLAYER 1";
         playerVsPlayerSelectPenPanel.SetActive(true);
     }
@@ -854,6 +855,7 @@ public class UIController : MonoBehaviour
 
     public void HideGIF()
     {
+        StopCoroutine("AnimateGIF");
         gifPanel.SetActive(false);
     }
 

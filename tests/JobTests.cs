@@ -202,6 +202,11 @@ public class JobTests : GameTest
     public void Job07_PassAndPlaySetUp()
     {
         Boot();
+        // Backing out from player 2's choice and opening the panel again starts over at player 1
+        Do("click ShowPlayerVsPlayerSelectPenPanel");
+        Do("click PlayerVSPlayerNextClick");
+        Do("wait 2.5");
+        Do("click HidePlayerVsPlayerSelectPenPanel");
         Do("click ShowPlayerVsPlayerSelectPenPanel");
         Assert.True(UI.playerVsPlayerSelectPenPanel.activeSelf);
         Assert.Equal("PLAYER 1", UI.playerVsPlayerSelTitleText.text);
@@ -273,6 +278,16 @@ public class JobTests : GameTest
         Assert.True(Logged("PlayGames leaderboard LEADERBOARD_XP_ID: alice 45"));
         Assert.True(Logged("PlayGames leaderboard LEADERBOARD_TROPHY_ID: alice 20"));
         Assert.True(Logged("PlayGames achievements of alice"));
+        Relaunch();
+        Assert.Equal(1, GPGManager.LOGININFO);
+        Assert.True(GPGManager.IsSameUser());
+        // An account with no leaderboard entries yet keeps the local totals
+        Environment.SetEnvironmentVariable("PLAYGAMES_ACCOUNT", "bob");
+        Relaunch();
+        Do("wait 2");
+        Assert.Equal(2, GPGManager.LOGININFO);
+        Assert.False(Logged("NullReferenceException"));
+        Assert.Equal("45/50", UI.xpText.text);
     }
 
     [Fact]

@@ -145,7 +145,7 @@ namespace UnityEngine
     }
 
     /// <summary>A real HTTP GET; the machine's proxy setting (HTTP_PROXY) applies.</summary>
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         readonly Task task;
@@ -178,5 +178,8 @@ namespace UnityEngine
                 error = e.Message;
             }
         }
+
+        /// <summary>The response is already released when it is read; nothing native is held here.</summary>
+        public void Dispose() { }
     }
 }

@@ -67,13 +67,10 @@ namespace GooglePlayGames
         public void LoadScores(string leaderboardId, LeaderboardStart start, int rowCount, LeaderboardCollection collection,
             LeaderboardTimeSpan timeSpan, Action<LeaderboardScoreData> callback)
         {
-            PlayGamesScore score = new PlayGamesScore(string.Empty, 0);
-            if (user.authenticated)
-            {
-                string[] row = Find(Load(), "score", leaderboardId);
-                score = new PlayGamesScore(user.id, row == null ? 0 : (long)Parse(row[3]));
-            }
-            callback(new LeaderboardScoreData(leaderboardId, user.authenticated, score));
+            // A failed load, or a player with no entry yet, gives invalid data with no player score.
+            string[] row = user.authenticated ? Find(Load(), "score", leaderboardId) : null;
+            PlayGamesScore score = row == null ? null : new PlayGamesScore(user.id, (long)Parse(row[3]));
+            callback(new LeaderboardScoreData(leaderboardId, row != null, score));
         }
 
         public void ShowLeaderboardUI(string leaderboardId)
