@@ -61,12 +61,12 @@ public class EnemyPen : Pen
         for (int i = 0; i < raycastPositions.Length; i++)
         {
             // The mask limits the rays to layer 9.
-            RaycastHit2D[] hits2 = Physics2D.RaycastAll(raycastPositions[i].position, raycastPositions[i].up, rayDistance, (1 << 9));
-            if (hits2 != null && hits2.Length > 0)
+            RaycastHit2D[] rayHits = Physics2D.RaycastAll(raycastPositions[i].position, raycastPositions[i].up, rayDistance, (1 << 9));
+            if (rayHits != null && rayHits.Length > 0)
             {
-                for (int j = 0; j < hits2.Length; j++)
+                for (int j = 0; j < rayHits.Length; j++)
                 {
-                    hit = hits2[j];
+                    hit = rayHits[j];
                     // Rays start near this pen and can hit its own collider, so those hits are
                     // skipped.
                     if (hit.collider.gameObject != gameObject)

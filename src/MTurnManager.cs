@@ -26,7 +26,7 @@ public class MTurnManager : NetworkBehaviour
     private bool allStopped=true;
 
     public bool isInitialized;
-    Coroutine c;
+    Coroutine timerCoroutine;
     public NPen localPen;
 
     int rangePromptObs = 2;
@@ -192,19 +192,19 @@ public class MTurnManager : NetworkBehaviour
         GameController.instance.inputManM.disableInput = false;
         playerTurn++;
 
-        bool noPen = false;
+        bool penFound = false;
         foreach (NPen pen in penScripts)
         {
             if (pen != null)
             {
                 if (pen.playerNumber == playerTurn)
                 {
-                    noPen = true;
+                    penFound = true;
                 }
             }
         }
 
-        if (!noPen)
+        if (!penFound)
         {
             playerTurn++;
         }
@@ -295,7 +295,7 @@ public class MTurnManager : NetworkBehaviour
     bool CheckGameOverCondition()
     {
 
-        int turnNo = 0;
+        int winner = 0;
         penOutOfPlayCount = 0;
 
 
@@ -328,12 +328,12 @@ public class MTurnManager : NetworkBehaviour
                 {
                     if (!penScripts[i].isDead)
                     {
-                        turnNo = penScripts[i].playerNumber;
+                        winner = penScripts[i].playerNumber;
                     }
                 }
             }
             if(localPen != null)
-            localPen.CallCmdGameWinLose(turnNo);
+            localPen.CallCmdGameWinLose(winner);
             return true;
         }
 
@@ -388,20 +388,20 @@ public class MTurnManager : NetworkBehaviour
     {
         Debug.Log("StartTimer");
         // Any earlier countdown is stopped first, so only one timer coroutine ever runs.
-        if (c != null)
+        if (timerCoroutine != null)
         {
-            StopCoroutine(c);
+            StopCoroutine(timerCoroutine);
         }
-        c = StartCoroutine(StartTurnTimer(GameController.TURNTIMER));
+        timerCoroutine = StartCoroutine(StartTurnTimer(GameController.TURNTIMER));
         GameController.instance.uiControl.ShowTurnTimer();
     }
 
     public void StopTimer()
     {
         Debug.Log("StopTimer");
-        if (c != null)
+        if (timerCoroutine != null)
         {
-            StopCoroutine(c);
+            StopCoroutine(timerCoroutine);
         }
         GameController.instance.uiControl.HideTurnTimer();
     }

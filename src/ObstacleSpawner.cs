@@ -251,16 +251,16 @@ public class ObstacleSpawner : MonoBehaviour
         {
             // Starts at zero so any opponent pen at positive distance replaces the default first
             // pen.
-            float curHeighest = 0f;
+            float farthestDist = 0f;
             Vector3 player = GameController.instance.turnMan.playerPens[0].transform.position;
             GameObject enemyPen = GameController.instance.turnMan.enemyPens[0];
             for (int i = 0; i < GameController.instance.turnMan.enemyPens.Length; i++)
             {
                 float dist = Vector3.Distance(player, GameController.instance.turnMan.enemyPens[i].transform.position);
-                if (dist > curHeighest)
+                if (dist > farthestDist)
                 {
                     enemyPen = GameController.instance.turnMan.enemyPens[i];
-                    curHeighest = dist;
+                    farthestDist = dist;
                 }
             }
             return enemyPen.transform.position;

@@ -19,7 +19,7 @@ public class StretchUIContent : MonoBehaviour
     public float selectedScale = 1.25f;
     public Vector2 startPos;
     private RectTransform parentRectT;
-    private int id1, id2;
+    private int player1SlideTweenID, player2SlideTweenID;
 
     public Image[] pwrFills;
     public Image[] spinFills;
@@ -86,7 +86,7 @@ public class StretchUIContent : MonoBehaviour
             GameController.instance.selectedPlayerPen = 0;
             UpdateSinglePlayerPlayClick();
             GameController.instance.uiControl.SelectPen(GameController.instance.selectedPlayerPen);
-            id1 = LeanTween.value(parentRectT.anchoredPosition.x, initialPosition, 0.5f).setOnUpdate(SwipeLeftAnimation).setEaseOutSine().id;
+            player1SlideTweenID = LeanTween.value(parentRectT.anchoredPosition.x, initialPosition, 0.5f).setOnUpdate(SwipeLeftAnimation).setEaseOutSine().id;
             for (int i = 0; i < contentCount; i++)
             {
                 if (i != GameController.instance.selectedPlayerPen)
@@ -106,7 +106,7 @@ public class StretchUIContent : MonoBehaviour
         {
             GameController.instance.selectedPlayerPen2 = 0;
             GameController.instance.uiControl.SelectPen(GameController.instance.selectedPlayerPen2);
-            id2 = LeanTween.value(parentRectT.anchoredPosition.x, initialPosition, 0.5f).setOnUpdate(SwipeLeftAnimation).setEaseOutSine().id;
+            player2SlideTweenID = LeanTween.value(parentRectT.anchoredPosition.x, initialPosition, 0.5f).setOnUpdate(SwipeLeftAnimation).setEaseOutSine().id;
             for (int i = 0; i < contentCount; i++)
             {
                 if (i != GameController.instance.selectedPlayerPen2)
@@ -146,11 +146,11 @@ public class StretchUIContent : MonoBehaviour
 
                     // Any running slide is cancelled first so two slides cannot fight over the
                     // strip position.
-                    if (LeanTween.isTweening(id1))
-                        LeanTween.cancel(id1);
+                    if (LeanTween.isTweening(player1SlideTweenID))
+                        LeanTween.cancel(player1SlideTweenID);
 
 
-                    id1 = LeanTween.value(parentRectT.anchoredPosition.x, arrContentPosX[GameController.instance.selectedPlayerPen], 0.5f).setOnUpdate(SwipeRightAnimation).setEaseOutSine().id;
+                    player1SlideTweenID = LeanTween.value(parentRectT.anchoredPosition.x, arrContentPosX[GameController.instance.selectedPlayerPen], 0.5f).setOnUpdate(SwipeRightAnimation).setEaseOutSine().id;
 
                     LeanTween.scale(transform.GetChild(GameController.instance.selectedPlayerPen).gameObject, new Vector3(selectedScale, selectedScale, selectedScale), 0.5f).setEaseOutExpo();
                     LeanTween.scale(transform.GetChild(GameController.instance.selectedPlayerPen - 1).gameObject, new Vector3(1, 1, 1), 1).setEaseOutExpo();
@@ -168,10 +168,10 @@ public class StretchUIContent : MonoBehaviour
                     GameController.instance.selectedPlayerPen2++;
                     GameController.instance.uiControl.SelectPen(GameController.instance.selectedPlayerPen2);
 
-                    if (LeanTween.isTweening(id2))
-                        LeanTween.cancel(id2);
+                    if (LeanTween.isTweening(player2SlideTweenID))
+                        LeanTween.cancel(player2SlideTweenID);
 
-                    id2 = LeanTween.value(parentRectT.anchoredPosition.x, arrContentPosX[GameController.instance.selectedPlayerPen2], 0.5f).setOnUpdate(SwipeRightAnimation).setEaseOutSine().id;
+                    player2SlideTweenID = LeanTween.value(parentRectT.anchoredPosition.x, arrContentPosX[GameController.instance.selectedPlayerPen2], 0.5f).setOnUpdate(SwipeRightAnimation).setEaseOutSine().id;
 
                     LeanTween.scale(transform.GetChild(GameController.instance.selectedPlayerPen2).gameObject, new Vector3(selectedScale, selectedScale, selectedScale), 0.5f).setEaseOutExpo();
                     LeanTween.scale(transform.GetChild(GameController.instance.selectedPlayerPen2 - 1).gameObject, new Vector3(1, 1, 1), 1).setEaseOutExpo();
@@ -191,10 +191,10 @@ public class StretchUIContent : MonoBehaviour
                     GameController.instance.selectedPlayerPen--;
                     GameController.instance.uiControl.SelectPen(GameController.instance.selectedPlayerPen);
                     UpdateSinglePlayerPlayClick();
-                    if (LeanTween.isTweening(id1))
-                        LeanTween.cancel(id1);
+                    if (LeanTween.isTweening(player1SlideTweenID))
+                        LeanTween.cancel(player1SlideTweenID);
 
-                    id1 = LeanTween.value(parentRectT.anchoredPosition.x, arrContentPosX[GameController.instance.selectedPlayerPen], 0.5f).setOnUpdate(SwipeRightAnimation).setEaseOutSine().id;
+                    player1SlideTweenID = LeanTween.value(parentRectT.anchoredPosition.x, arrContentPosX[GameController.instance.selectedPlayerPen], 0.5f).setOnUpdate(SwipeRightAnimation).setEaseOutSine().id;
 
                     LeanTween.scale(transform.GetChild(GameController.instance.selectedPlayerPen).gameObject, new Vector3(selectedScale, selectedScale, selectedScale), 0.5f).setEaseOutExpo();
                     LeanTween.scale(transform.GetChild(GameController.instance.selectedPlayerPen + 1).gameObject, new Vector3(1, 1, 1), 1).setEaseOutExpo();
@@ -210,10 +210,10 @@ public class StretchUIContent : MonoBehaviour
                     GameController.instance.selectedPlayerPen2--;
                     GameController.instance.uiControl.SelectPen(GameController.instance.selectedPlayerPen2);
 
-                    if (LeanTween.isTweening(id2))
-                        LeanTween.cancel(id2);
+                    if (LeanTween.isTweening(player2SlideTweenID))
+                        LeanTween.cancel(player2SlideTweenID);
 
-                    id2 = LeanTween.value(parentRectT.anchoredPosition.x, arrContentPosX[GameController.instance.selectedPlayerPen2], 0.5f).setOnUpdate(SwipeRightAnimation).setEaseOutSine().id;
+                    player2SlideTweenID = LeanTween.value(parentRectT.anchoredPosition.x, arrContentPosX[GameController.instance.selectedPlayerPen2], 0.5f).setOnUpdate(SwipeRightAnimation).setEaseOutSine().id;
 
                     LeanTween.scale(transform.GetChild(GameController.instance.selectedPlayerPen2).gameObject, new Vector3(selectedScale, selectedScale, selectedScale), 0.5f).setEaseOutExpo();
                     LeanTween.scale(transform.GetChild(GameController.instance.selectedPlayerPen2 + 1).gameObject, new Vector3(1, 1, 1), 1).setEaseOutExpo();
@@ -225,18 +225,18 @@ public class StretchUIContent : MonoBehaviour
         }
     }
 
-    public void SwipeRightAnimation(float ff)
+    public void SwipeRightAnimation(float posX)
     {
         if (parentRectT != null)
         {
-            parentRectT.anchoredPosition = new Vector2(ff, parentRectT.anchoredPosition.y);
+            parentRectT.anchoredPosition = new Vector2(posX, parentRectT.anchoredPosition.y);
         }
     }
-    public void SwipeLeftAnimation(float ff)
+    public void SwipeLeftAnimation(float posX)
     {
         if (parentRectT != null)
         {
-            parentRectT.anchoredPosition = new Vector2(ff, parentRectT.anchoredPosition.y);
+            parentRectT.anchoredPosition = new Vector2(posX, parentRectT.anchoredPosition.y);
         }
     }
 
@@ -273,8 +273,8 @@ public class StretchUIContent : MonoBehaviour
     {
         // Fill rises by frame time from zero until it reaches the target; fillAmount stops at 1,
         // so the target is held to 1.
-        float totVal = Mathf.Min(totalVal, 1);
-        while (curVal < totVal)
+        float target = Mathf.Min(totalVal, 1);
+        while (curVal < target)
         {
             img.fillAmount += UnityEngine.Time.deltaTime;
             curVal = img.fillAmount;
@@ -284,8 +284,8 @@ public class StretchUIContent : MonoBehaviour
 
     IEnumerator FillSpin(Image img, float curVal, float totalVal)
     {
-        float totVal = Mathf.Min(totalVal, 1);
-        while (curVal < totVal)
+        float target = Mathf.Min(totalVal, 1);
+        while (curVal < target)
         {
             img.fillAmount += UnityEngine.Time.deltaTime;
             curVal = img.fillAmount;

@@ -57,10 +57,10 @@ public class TableExit : MonoBehaviour
 
     void DeactivateObstacle()
     {
-        var tRef = transform.parent.GetComponent<Obstacle>();
-        tRef.sprRenderer.enabled = false;
-        tRef.scaleIn = -1;
-        GameController.instance.turnMan.obsSpawner.UnRegisterObstacle(tRef);
+        var obstacle = transform.parent.GetComponent<Obstacle>();
+        obstacle.sprRenderer.enabled = false;
+        obstacle.scaleIn = -1;
+        GameController.instance.turnMan.obsSpawner.UnRegisterObstacle(obstacle);
         // outOfPlay is cleared so the obstacle can be reused and drop out again.
         outOfPlay = false;
     }

@@ -34,7 +34,7 @@ public class TurnManager : MonoBehaviour
     private int rangePromptObs = 2;
     public bool promptObs = true;
 
-    Coroutine c;
+    Coroutine timerCoroutine;
 
     /// <summary>
     /// Pens are found by tag, enemies first, so the list order sets which rigidbody index each pen
@@ -100,7 +100,7 @@ public class TurnManager : MonoBehaviour
     /// </summary>
     private void AssignRandomPlayerNumber()
     {
-        int tempInt;
+        int numberIndex;
         inputPlayerNumber.Clear();
         for (int i = 0; i < penRigidBodies.Count; i++)
         {
@@ -113,13 +113,13 @@ public class TurnManager : MonoBehaviour
                 Pen p = penRigidBodies[i].gameObject.GetComponent<Pen>();
                 playerTopIndicators.Add(p.topCircle);
                 playerTopIndicators.Add(p.playerNumberMesh.gameObject);
-                tempInt = UnityEngine.Random.Range(0, playerNumbers.Count);
-                p.playerNumber = playerNumbers[tempInt];
+                numberIndex = UnityEngine.Random.Range(0, playerNumbers.Count);
+                p.playerNumber = playerNumbers[numberIndex];
                 if (penRigidBodies[i].gameObject.CompareTag("Player"))
                 {
                     inputPlayerNumber.Add(p.playerNumber);
                 }
-                playerNumbers.RemoveAt(tempInt);
+                playerNumbers.RemoveAt(numberIndex);
                 if (p.playerNumber == 0)
                 {
                     p.selectedImage.SetActive(true);
@@ -275,7 +275,7 @@ public class TurnManager : MonoBehaviour
     private bool CheckGameOverCondition(bool singlePlayer)
     {
         bool playerLost = false;
-        int blockNumber = 0;
+        int winner = 0;
         penOutOfPlayCount = 0;
         if (singlePlayer)
         {
@@ -348,10 +348,10 @@ public class TurnManager : MonoBehaviour
                 {
                     if (penRigidBodies[j].gameObject.activeSelf)
                     {
-                        blockNumber = penRigidBodies[j].GetComponent<Pen>().playerNumber;
+                        winner = penRigidBodies[j].GetComponent<Pen>().playerNumber;
                     }
                 }
-                GameWin(blockNumber);
+                GameWin(winner);
                 return true;
             }
             else
@@ -388,18 +388,18 @@ public class TurnManager : MonoBehaviour
     /// </summary>
     public void StartTimer()
     {
-        if (c != null)
+        if (timerCoroutine != null)
         {
-            StopCoroutine(c);
+            StopCoroutine(timerCoroutine);
         }
-        c = StartCoroutine(StartTurnTimer(GameController.TURNTIMER));
+        timerCoroutine = StartCoroutine(StartTurnTimer(GameController.TURNTIMER));
         GameController.instance.uiControl.ShowTurnTimer();
     }
 
     public void StopTimer()
     {
-        if (c != null)
-            StopCoroutine(c);
+        if (timerCoroutine != null)
+            StopCoroutine(timerCoroutine);
         GameController.instance.uiControl.HideTurnTimer();
     }
     /// <summary>

@@ -16,53 +16,53 @@ public static class UnityAnalytics
 	/// </summary>
 	public static void GameWinEvent()
 	{
-        string eventvariable = "GameOver";
-        Dictionary<string, object> ageevent = new System.Collections.Generic.Dictionary<string, object>();
-        ageevent.Add("gameover", "win");
-        Analytics.CustomEvent(eventvariable, ageevent);
+        string eventName = "GameOver";
+        Dictionary<string, object> eventData = new Dictionary<string, object>();
+        eventData.Add("gameover", "win");
+        Analytics.CustomEvent(eventName, eventData);
     }
 
     public static void GameLoseEvent()
     {
-        string eventvariable = "GameOver";
-        Dictionary<string, object> ageevent = new Dictionary<string, object>();
-        ageevent.Add("gameover", "lose");
-        Analytics.CustomEvent(eventvariable, ageevent);
+        string eventName = "GameOver";
+        Dictionary<string, object> eventData = new Dictionary<string, object>();
+        eventData.Add("gameover", "lose");
+        Analytics.CustomEvent(eventName, eventData);
     }
 
     public static void GameDrawEvent()
     {
-        string eventvariable = "GameOver";
+        string eventName = "GameOver";
 
-        Dictionary<string, object> ageevent = new Dictionary<string, object>();
-        ageevent.Add("gameover", "draw");
+        Dictionary<string, object> eventData = new Dictionary<string, object>();
+        eventData.Add("gameover", "draw");
 
-        Analytics.CustomEvent(eventvariable, ageevent);
+        Analytics.CustomEvent(eventName, eventData);
 
     }
 
     public static void GameWinPvP()
     {
-        string eventvariable = "GameOver";
-        Dictionary<string, object> ageevent = new System.Collections.Generic.Dictionary<string, object>();
-        ageevent.Add("gameover", "winPvP");
-        Analytics.CustomEvent(eventvariable, ageevent);
+        string eventName = "GameOver";
+        Dictionary<string, object> eventData = new Dictionary<string, object>();
+        eventData.Add("gameover", "winPvP");
+        Analytics.CustomEvent(eventName, eventData);
     }
 
     public static void SinglePlay()
     {
-        string eventvariable = "Play";
-        Dictionary<string, object> ageevent = new System.Collections.Generic.Dictionary<string, object>();
-        ageevent.Add("gamemode", "single");
-        Analytics.CustomEvent(eventvariable, ageevent);
+        string eventName = "Play";
+        Dictionary<string, object> eventData = new Dictionary<string, object>();
+        eventData.Add("gamemode", "single");
+        Analytics.CustomEvent(eventName, eventData);
     }
 
     public static void DualPlay()
     {
-        string eventvariable = "Play";
-        Dictionary<string, object> ageevent = new System.Collections.Generic.Dictionary<string, object>();
-        ageevent.Add("gamemode", "passNplay");
-        Analytics.CustomEvent(eventvariable, ageevent);
+        string eventName = "Play";
+        Dictionary<string, object> eventData = new Dictionary<string, object>();
+        eventData.Add("gamemode", "passNplay");
+        Analytics.CustomEvent(eventName, eventData);
     }
 
     /// <summary>
@@ -71,10 +71,10 @@ public static class UnityAnalytics
     /// </summary>
     public static void SinglePlayRunning(int opponentCount)
     {
-        string eventvariable = "SinglePlayRunning";
-        Dictionary<string, object> ageevent = new System.Collections.Generic.Dictionary<string, object>();
-        ageevent.Add("opponents", opponentCount);
-        Analytics.CustomEvent(eventvariable, ageevent);
+        string eventName = "SinglePlayRunning";
+        Dictionary<string, object> eventData = new Dictionary<string, object>();
+        eventData.Add("opponents", opponentCount);
+        Analytics.CustomEvent(eventName, eventData);
     }
 
     /// <summary>
@@ -82,23 +82,23 @@ public static class UnityAnalytics
     /// </summary>
     public static void PassNPlayRunning()
     {
-        string eventvariable = "PassNPlayRunning";
-        Analytics.CustomEvent(eventvariable);
+        string eventName = "PassNPlayRunning";
+        Analytics.CustomEvent(eventName);
     }
 
     public static void Buy100Coin()
     {
-        string eventvariable = "Buy100Coin";
-        Dictionary<string, object> ageevent = new System.Collections.Generic.Dictionary<string, object>();
-        ageevent.Add("BuyCoin", "Yes");
-        Analytics.CustomEvent(eventvariable, ageevent);
+        string eventName = "Buy100Coin";
+        Dictionary<string, object> eventData = new Dictionary<string, object>();
+        eventData.Add("BuyCoin", "Yes");
+        Analytics.CustomEvent(eventName, eventData);
     }
     public static void CancelBuy100Coin()
     {
-        string eventvariable = "Buy100Coin";
-        Dictionary<string, object> ageevent = new System.Collections.Generic.Dictionary<string, object>();
-        ageevent.Add("BuyCoin", "No");
-        Analytics.CustomEvent(eventvariable, ageevent);
+        string eventName = "Buy100Coin";
+        Dictionary<string, object> eventData = new Dictionary<string, object>();
+        eventData.Add("BuyCoin", "No");
+        Analytics.CustomEvent(eventName, eventData);
     }
     /// <summary>
     /// UnityAd.ShowRewardedAd sends this before showing the ad. RewardAdGain is sent only on
@@ -106,25 +106,25 @@ public static class UnityAnalytics
     /// </summary>
     public static void RewardAdReq()
     {
-        string eventvariable = "AdShow";
-        Dictionary<string, object> ageevent = new System.Collections.Generic.Dictionary<string, object>();
-        ageevent.Add("AdType", "Reward-Req");
-        Analytics.CustomEvent(eventvariable, ageevent);
+        string eventName = "AdShow";
+        Dictionary<string, object> eventData = new Dictionary<string, object>();
+        eventData.Add("AdType", "Reward-Req");
+        Analytics.CustomEvent(eventName, eventData);
     }
     public static void RewardAdGain()
     {
-        string eventvariable = "AdShow";
-        Dictionary<string, object> ageevent = new System.Collections.Generic.Dictionary<string, object>();
-        ageevent.Add("AdType", "Reward-Gain");
-        Analytics.CustomEvent(eventvariable, ageevent);
+        string eventName = "AdShow";
+        Dictionary<string, object> eventData = new Dictionary<string, object>();
+        eventData.Add("AdType", "Reward-Gain");
+        Analytics.CustomEvent(eventName, eventData);
     }
 
     public static void NormalAdBanner()
     {
-        string eventvariable = "AdShow";
-        Dictionary<string, object> ageevent = new System.Collections.Generic.Dictionary<string, object>();
-        ageevent.Add("AdType", "Normal-Ban");
-        Analytics.CustomEvent(eventvariable, ageevent);
+        string eventName = "AdShow";
+        Dictionary<string, object> eventData = new Dictionary<string, object>();
+        eventData.Add("AdType", "Normal-Ban");
+        Analytics.CustomEvent(eventName, eventData);
     }
     /// <summary>
     /// UnityAd.ShowAd sends this only when an interstitial is actually shown, which is every third
@@ -132,34 +132,34 @@ public static class UnityAnalytics
     /// </summary>
     public static void NormalAdInt()
     {
-        string eventvariable = "AdShow";
-        Dictionary<string, object> ageevent = new System.Collections.Generic.Dictionary<string, object>();
-        ageevent.Add("AdType", "Normal-Int");
-        Analytics.CustomEvent(eventvariable, ageevent);
+        string eventName = "AdShow";
+        Dictionary<string, object> eventData = new Dictionary<string, object>();
+        eventData.Add("AdType", "Normal-Int");
+        Analytics.CustomEvent(eventName, eventData);
     }
 
     public static void UnlockChar(int charNo)
     {
-        string eventvariable = "UnlockChar";
-        Dictionary<string, object> ageevent = new System.Collections.Generic.Dictionary<string, object>();
-        ageevent.Add("CharNo", charNo);
-        Analytics.CustomEvent(eventvariable, ageevent);
+        string eventName = "UnlockChar";
+        Dictionary<string, object> eventData = new Dictionary<string, object>();
+        eventData.Add("CharNo", charNo);
+        Analytics.CustomEvent(eventName, eventData);
     }
 
     public static void MultiPlay()
     {
-        string eventvariable = "Play";
-        Dictionary<string, object> ageevent = new System.Collections.Generic.Dictionary<string, object>();
-        ageevent.Add("gamemode", "multiplay");
-        Analytics.CustomEvent(eventvariable, ageevent);
+        string eventName = "Play";
+        Dictionary<string, object> eventData = new Dictionary<string, object>();
+        eventData.Add("gamemode", "multiplay");
+        Analytics.CustomEvent(eventName, eventData);
     }
 
     public static void MultiPlayRunning(int count)
     {
-        string eventvariable = "MultiPlayRunning";
-        Dictionary<string, object> ageevent = new System.Collections.Generic.Dictionary<string, object>();
-        ageevent.Add("opponents", count);
-        Analytics.CustomEvent(eventvariable, ageevent);
+        string eventName = "MultiPlayRunning";
+        Dictionary<string, object> eventData = new Dictionary<string, object>();
+        eventData.Add("opponents", count);
+        Analytics.CustomEvent(eventName, eventData);
     }
 
     /// <summary>
@@ -168,50 +168,50 @@ public static class UnityAnalytics
     /// </summary>
     public static void MultiPlayLANStart()
     {
-        string eventvariable = "MultiPlay";
-        Dictionary<string, object> ageevent = new System.Collections.Generic.Dictionary<string, object>();
-        ageevent.Add("gamemode", "LAN-Start");
-        Analytics.CustomEvent(eventvariable, ageevent);
+        string eventName = "MultiPlay";
+        Dictionary<string, object> eventData = new Dictionary<string, object>();
+        eventData.Add("gamemode", "LAN-Start");
+        Analytics.CustomEvent(eventName, eventData);
 
     }
 
     public static void MultiPlayManualStart()
     {
-        string eventvariable = "MultiPlay";
-        Dictionary<string, object> ageevent = new System.Collections.Generic.Dictionary<string, object>();
-        ageevent.Add("gamemode", "Manual-Start");
-        Analytics.CustomEvent(eventvariable, ageevent);
+        string eventName = "MultiPlay";
+        Dictionary<string, object> eventData = new Dictionary<string, object>();
+        eventData.Add("gamemode", "Manual-Start");
+        Analytics.CustomEvent(eventName, eventData);
     }
 
     public static void MultiPlayInternetStart()
     {
-        string eventvariable = "MultiPlay";
-        Dictionary<string, object> ageevent = new System.Collections.Generic.Dictionary<string, object>();
-        ageevent.Add("gamemode", "Internet-Start");
-        Analytics.CustomEvent(eventvariable, ageevent);
+        string eventName = "MultiPlay";
+        Dictionary<string, object> eventData = new Dictionary<string, object>();
+        eventData.Add("gamemode", "Internet-Start");
+        Analytics.CustomEvent(eventName, eventData);
     }
 
     public static void MultiPlayLANEnd()
     {
-        string eventvariable = "MultiPlay";
-        Dictionary<string, object> ageevent = new System.Collections.Generic.Dictionary<string, object>();
-        ageevent.Add("gamemode", "LAN-End");
-        Analytics.CustomEvent(eventvariable, ageevent);
+        string eventName = "MultiPlay";
+        Dictionary<string, object> eventData = new Dictionary<string, object>();
+        eventData.Add("gamemode", "LAN-End");
+        Analytics.CustomEvent(eventName, eventData);
     }
 
     public static void MultiPlayManualEnd()
     {
-        string eventvariable = "MultiPlay";
-        Dictionary<string, object> ageevent = new System.Collections.Generic.Dictionary<string, object>();
-        ageevent.Add("gamemode", "Manual-End");
-        Analytics.CustomEvent(eventvariable, ageevent);
+        string eventName = "MultiPlay";
+        Dictionary<string, object> eventData = new Dictionary<string, object>();
+        eventData.Add("gamemode", "Manual-End");
+        Analytics.CustomEvent(eventName, eventData);
     }
 
     public static void MultiPlayInternetEnd()
     {
-        string eventvariable = "MultiPlay";
-        Dictionary<string, object> ageevent = new System.Collections.Generic.Dictionary<string, object>();
-        ageevent.Add("gamemode", "Internet-End");
-        Analytics.CustomEvent(eventvariable, ageevent);
+        string eventName = "MultiPlay";
+        Dictionary<string, object> eventData = new Dictionary<string, object>();
+        eventData.Add("gamemode", "Internet-End");
+        Analytics.CustomEvent(eventName, eventData);
     }
 }
