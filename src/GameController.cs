@@ -213,7 +213,7 @@ public class GameController : MonoBehaviour
         }
     }
 
-    private void SceneManager_sceneLoaded(Scene arg0, LoadSceneMode arg1)
+    private void SceneManager_sceneLoaded(Scene scene, LoadSceneMode mode)
     {
         InitializeScene();
     }
@@ -366,15 +366,15 @@ public class GameController : MonoBehaviour
             {
                 spawn1 = GameObject.Find("spawn1").transform;
                 spawn2 = GameObject.Find("spawn2").transform;
-                GameObject p1 = (GameObject)Instantiate(enemyPens[selected], spawn1.position, spawn1.rotation);
-                GameObject p2 = (GameObject)Instantiate(playerPens[selectedPlayerPen], spawn2.position, spawn2.rotation);
+                Instantiate(enemyPens[selected], spawn1.position, spawn1.rotation);
+                Instantiate(playerPens[selectedPlayerPen], spawn2.position, spawn2.rotation);
             }
             else
             {
                 spawn1 = GameObject.Find("spawn3").transform;
                 spawn2 = GameObject.Find("spawn4").transform;
-                GameObject p1 = (GameObject)Instantiate(enemyPens[selected], spawn1.position, spawn1.rotation);
-                GameObject p2 = (GameObject)Instantiate(playerPens[selectedPlayerPen], spawn2.position, spawn2.rotation);
+                Instantiate(enemyPens[selected], spawn1.position, spawn1.rotation);
+                Instantiate(playerPens[selectedPlayerPen], spawn2.position, spawn2.rotation);
             }
         }
         else
@@ -386,9 +386,9 @@ public class GameController : MonoBehaviour
             spawns = ShuffleGameObjectArray(spawns);
             for (int i = 0; i < opponentCount; i++)
             {
-                GameObject obj = (GameObject)Instantiate(enemyPens[i], spawns[i].transform.position, spawns[i].transform.rotation);
+                Instantiate(enemyPens[i], spawns[i].transform.position, spawns[i].transform.rotation);
             }
-            GameObject ob = (GameObject)Instantiate(playerPens[selectedPlayerPen], spawns[spawns.Length - 1].transform.position, spawns[spawns.Length - 1].transform.rotation);
+            Instantiate(playerPens[selectedPlayerPen], spawns[spawns.Length - 1].transform.position, spawns[spawns.Length - 1].transform.rotation);
         }
     }
 
@@ -398,8 +398,8 @@ public class GameController : MonoBehaviour
         spawns = ShuffleGameObjectArray(spawns);
         // Set to 1 so later code treats the match as a single opposing pen.
         opponentCount = 1;
-        Pen p1 = ((GameObject)Instantiate(playerPens[selectedPlayerPen], spawns[0].transform.position, spawns[0].transform.rotation)).GetComponent<Pen>();
-        Pen p2 = ((GameObject)Instantiate(playerPens[selectedPlayerPen2], spawns[1].transform.position, spawns[1].transform.rotation)).GetComponent<Pen>(); 
+        Pen p1 = Instantiate(playerPens[selectedPlayerPen], spawns[0].transform.position, spawns[0].transform.rotation).GetComponent<Pen>();
+        Pen p2 = Instantiate(playerPens[selectedPlayerPen2], spawns[1].transform.position, spawns[1].transform.rotation).GetComponent<Pen>(); 
         p1.playerNumber = 0;
         p2.playerNumber = 1;
     }

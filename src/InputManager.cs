@@ -69,7 +69,7 @@ public class InputManager : MonoBehaviour
                 {
                     link = new Link();
                     link.Finger = finger;
-                    link.Line = (LineRenderer)Instantiate(Prefab);
+                    link.Line = Instantiate(Prefab);
 
                     links.Add(link);
                 }

@@ -200,28 +200,26 @@ public class Pen : MonoBehaviour
     }
 
     /// <summary>
-    /// Standard two-line intersection from determinants: px/py hold the x of line 1's ends and
-    /// tx/ty their y, likewise p1x/p1y and t1x/t1y for line 2. Parallel lines make the shared
+    /// Standard two-line intersection from determinants: x1/x2 hold the x of line 1's ends and
+    /// y1/y2 their y, likewise x3/x4 and y3/y4 for line 2. Parallel lines make the shared
     /// denominator zero, giving infinity or NaN, which then fails the bounds test.
     /// </summary>
     private Vector2 IntersectionOfLines(Vector2 line1Start, Vector2 line1End, Vector2 line2Start, Vector2 line2End)
     {
-        Vector2 P;
-        float newStart, newEnd;
-        float px = line1Start.x;
-        float py = line1End.x;
-        float p1x = line2Start.x;
-        float p1y = line2End.x;
-        float tx = line1Start.y;
-        float ty = line1End.y;
-        float t1x = line2Start.y;
-        float t1y = line2End.y;
+        float intersectX, intersectY;
+        float x1 = line1Start.x;
+        float x2 = line1End.x;
+        float x3 = line2Start.x;
+        float x4 = line2End.x;
+        float y1 = line1Start.y;
+        float y2 = line1End.y;
+        float y3 = line2Start.y;
+        float y4 = line2End.y;
 
-        newStart = ((px * ty - tx * py) * (p1x - p1y) - (px - py) * (p1x * t1y - t1x * p1y)) / ((px - py) * (t1x - t1y) - (tx - ty) * (p1x - p1y));
-        newEnd = ((px * ty - tx * py) * (t1x - t1y) - (tx - ty) * (p1x * t1y - t1x * p1y)) / ((px - py) * (t1x - t1y) - (tx - ty) * (p1x - p1y));
+        intersectX = ((x1 * y2 - y1 * x2) * (x3 - x4) - (x1 - x2) * (x3 * y4 - y3 * x4)) / ((x1 - x2) * (y3 - y4) - (y1 - y2) * (x3 - x4));
+        intersectY = ((x1 * y2 - y1 * x2) * (y3 - y4) - (y1 - y2) * (x3 * y4 - y3 * x4)) / ((x1 - x2) * (y3 - y4) - (y1 - y2) * (x3 - x4));
 
-        P = new Vector2(newStart, newEnd);
-        return P;
+        return new Vector2(intersectX, intersectY);
     }
     #endregion
 

@@ -12,12 +12,12 @@ public static class StatsManager
     public static float L2COINCONST = .5f;
     public static int NEXTLEVELXP = 50;
 
-    public static void ADDCOINS(int count, int multiplyer)
+    public static void ADDCOINS(int count, int multiplier)
     {
         COINS += count;
     }
 
-    public static void MINUSCOINS(int count, int multiplyer)
+    public static void MINUSCOINS(int count, int multiplier)
     {
         COINS -= count;
     }
@@ -116,8 +116,7 @@ public static class StatsManager
 
     public static int GetWinstreak()
     {
-        int i = PlayerPrefs.GetInt("WINSTREAK", 0);
-        return i;
+        return PlayerPrefs.GetInt("WINSTREAK", 0);
     }
     public static void SaveTotalWinCounts(int count)
     {
@@ -126,30 +125,28 @@ public static class StatsManager
 
     public static int GetTotalWinCounts()
     {
-        int i = PlayerPrefs.GetInt("WINCOUNT", 0);
-        return i;
+        return PlayerPrefs.GetInt("WINCOUNT", 0);
     }
 
-    public static void SaveUnlockedPens(int count)
+    public static void SaveUnlockedPens(int penNo)
     {
         // Each pen has its own key holding its number, so pen 0 reads back the same as locked.
-        PlayerPrefs.SetInt("UnlockedPen" + count, count);
+        PlayerPrefs.SetInt("UnlockedPen" + penNo, penNo);
     }
-    public static void DelUnlockedPens(int count)
+    public static void DelUnlockedPens(int penNo)
     {
-        PlayerPrefs.SetInt("UnlockedPen" + count, 0);
+        PlayerPrefs.SetInt("UnlockedPen" + penNo, 0);
     }
 
-    public static int GetUnlockedPens(int count)
+    public static int GetUnlockedPens(int penNo)
     {
-        int i = PlayerPrefs.GetInt("UnlockedPen" + count, 0);
-        return i;
+        return PlayerPrefs.GetInt("UnlockedPen" + penNo, 0);
     }
     #endregion
 
     public static void GameWin(int count)
     {
-        int tempExp = 10;
+        int gainedXP = 10;
         ADDXP(10);
         // The streak is bumped before the switch, so the bonus matches the streak including this
         // win. Only exactly 3, 5 and 10 pay; later wins add nothing extra.
@@ -158,15 +155,15 @@ public static class StatsManager
         {
             case 3:
                 ADDXP(20);
-                tempExp += 20;
+                gainedXP += 20;
                 break;
             case 5:
                 ADDXP(40);
-                tempExp += 40;
+                gainedXP += 40;
                 break;
             case 10:
                 ADDXP(100);
-                tempExp += 100;
+                gainedXP += 100;
                 break;
         }
         // The total is stored before ReportAchievements, which reads WINCOUNT back to detect the
@@ -175,9 +172,9 @@ public static class StatsManager
         ReportAchievements();
         ADDCOINS(30, Mathf.RoundToInt(LEVEL * (L2COINCONST)));
         ADDTROPHY(7);
-        // tempExp is this win's XP gain (10 plus any streak bonus) and is passed beside the new
+        // gainedXP is this win's XP gain (10 plus any streak bonus) and is passed beside the new
         // total.
-        GPGManager.instance.ReportScore(XP, GPGManager.instance.XPLeaderboardID, tempExp);
+        GPGManager.instance.ReportScore(XP, GPGManager.instance.XPLeaderboardID, gainedXP);
         GPGManager.instance.ReportScore(TROPHY, GPGManager.instance.TrophyLeaderboardID, 7);
     }
 

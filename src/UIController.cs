@@ -965,7 +965,7 @@ public class UIController : MonoBehaviour
     void FBYesOnClick()
     {
         FBManager.instance.Logout();
-        HideNotification(); ;
+        HideNotification();
     }
 
     void FBNoOnClick()

@@ -126,7 +126,7 @@ namespace Prototype.NetworkLobby
                 }
                 count++;
                 Transform spawn = GameObject.Find("spawn" + count).transform;
-                GameObject gamePlayer = (GameObject)Instantiate(gamePlayerPrefab, spawn.position, spawn.rotation);
+                GameObject gamePlayer = Instantiate(gamePlayerPrefab, spawn.position, spawn.rotation);
                 NetworkServer.AddPlayerForConnection(lobbyPlayer.connectionToClient, gamePlayer, 0);
                 GetComponent<LobbyHook>().OnLobbyServerSceneLoadedForPlayer(this, lobbyPlayer.gameObject, gamePlayer);
             }
