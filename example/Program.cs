@@ -123,7 +123,7 @@ public static class Program
     {
         a = ToScreen(a);
         b = ToScreen(b);
-        int steps = Math.Max(1, (int)Math.Round(seconds / 0.02f));
+        int steps = Math.Max(1, (int)Math.Round(seconds / EngineHost.FrameTime));
         EngineHost.SetPointer(true, a);
         EngineHost.Frame();
         for (int i = 1; i <= steps; i++)

@@ -114,6 +114,12 @@ namespace UnityEngine
         static void Disable(MonoBehaviour mb)
         {
             StopCoroutines(mb, c => true);
+            SendOnDisable(mb);
+        }
+
+        /// <summary>OnDisable once for each OnEnable.</summary>
+        static void SendOnDisable(MonoBehaviour mb)
+        {
             if (mb.onEnableCalled)
             {
                 mb.onEnableCalled = false;
@@ -125,11 +131,7 @@ namespace UnityEngine
         {
             if (building || !(b is MonoBehaviour mb) || !mb.awoken || !mb.gameObject.activeInHierarchy) return;
             if (mb.enabled) Wake(mb);
-            else if (mb.onEnableCalled)
-            {
-                mb.onEnableCalled = false;
-                Send(mb, "OnDisable");
-            }
+            else SendOnDisable(mb);
         }
 
         // ---------------- coroutines and timers ----------------
@@ -357,7 +359,7 @@ namespace UnityEngine
                     foreach (Component c in g.components.ToArray())
                         if (c is MonoBehaviour mb && !mb.destroyed)
                         {
-                            if (mb.onEnableCalled) { mb.onEnableCalled = false; Send(mb, "OnDisable"); }
+                            SendOnDisable(mb);
                             if (mb.awoken) Send(mb, "OnDestroy");
                         }
                     foreach (Component c in g.components)
@@ -374,7 +376,7 @@ namespace UnityEngine
             {
                 if (comp is MonoBehaviour mb)
                 {
-                    if (mb.onEnableCalled) { mb.onEnableCalled = false; Send(mb, "OnDisable"); }
+                    SendOnDisable(mb);
                     if (mb.awoken) Send(mb, "OnDestroy");
                     StopCoroutines(mb, x => true);
                 }
@@ -413,7 +415,7 @@ namespace UnityEngine
 
         internal static void Frame()
         {
-            const float dt = 0.02f;
+            const float dt = EngineHost.FrameTime;
             Time.deltaTime = dt * Time.timeScale;
             Time.unscaledDeltaTime = dt;
             Time.time += Time.deltaTime;
@@ -492,6 +494,8 @@ namespace UnityEngine
     /// <summary>The host program's handle on the engine stand-in: scenes, the frame loop and the input.</summary>
     public static class EngineHost
     {
+        /// <summary>Simulated seconds per frame.</summary>
+        public const float FrameTime = 0.02f;
         public static bool QuitRequested;
         public static readonly List<string> Logged = new List<string>();
 
@@ -509,7 +513,7 @@ namespace UnityEngine
 
         public static void Run(float seconds)
         {
-            int frames = (int)Math.Round(seconds / 0.02f);
+            int frames = (int)Math.Round(seconds / FrameTime);
             for (int i = 0; i < frames && !QuitRequested; i++) Engine.Frame();
         }
 

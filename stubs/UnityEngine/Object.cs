@@ -51,12 +51,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Engine.Clone(original, parent);
 
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            Object copy = Engine.Clone(original, null, position, rotation);
-            return copy;
-        }
-
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
             => (T)Engine.Clone(original, null, position, rotation);
 
@@ -82,7 +76,6 @@ namespace UnityEngine
         internal bool activeSelfFlag = true;
         internal bool keep;
         internal bool asset;
-        internal bool woken;
         RectTransform rect;
 
         public string tag = "Untagged";

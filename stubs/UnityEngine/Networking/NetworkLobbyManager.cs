@@ -22,7 +22,7 @@ namespace UnityEngine.Networking
         public override void OnServerAddPlayer(NetworkConnection conn, short playerControllerId)
         {
             int slot = conn.connectionId;
-            NetworkLobbyPlayer player = ((GameObject)Instantiate(lobbyPlayerPrefab.gameObject)).GetComponent<NetworkLobbyPlayer>();
+            NetworkLobbyPlayer player = Instantiate(lobbyPlayerPrefab);
             DontDestroyOnLoad(player.gameObject);
             player.slot = (byte)slot;
             lobbySlots[slot] = player;
